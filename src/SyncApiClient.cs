@@ -46,8 +46,8 @@ namespace vhsc
                 _log.LogWarning("Sync API disabled: invalid base URL (" + ex.Message + ")");
             }
 
-            // A leading "/" is added so the stored path has one form; each request then trims or
-            // keeps it as it needs.
+            // A leading "/" is added so the stored path has one form; each request trims it so the
+            // path resolves under the base path.
             _path = string.IsNullOrWhiteSpace(path) ? _path : (path!.StartsWith("/") ? path : "/" + path);
         }
 
@@ -75,7 +75,7 @@ namespace vhsc
                     ? string.Empty
                     : "&profile_namespace=" + Uri.EscapeDataString(_profileNamespace);
 
-                var url = new Uri(_baseUri!, _path + "?steam_id=" + Uri.EscapeDataString(steamId) +
+                var url = new Uri(_baseUri!, _path.TrimStart('/') + "?steam_id=" + Uri.EscapeDataString(steamId) +
                                              "&character_name=" + Uri.EscapeDataString(characterName) +
                                              namespaceQuery);
                 // The token only bounds this request; the shared client keeps its own timeout.
@@ -126,8 +126,8 @@ namespace vhsc
 
             try
             {
-                // The leading "/" is stripped so the path resolves under the base path; the
-                // download builds its URI with the slash kept.
+                // The leading "/" is stripped so the path resolves under the base path, as in the
+                // download.
                 var url = new Uri(_baseUri!, _path.TrimStart('/'));
                 var payload = new SyncPutRequest
                 {

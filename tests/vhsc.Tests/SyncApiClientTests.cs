@@ -7,11 +7,13 @@ public class SyncApiClientTests
 {
     private static readonly ManualLogSource Log = new("test");
 
-    [Fact]
-    public async Task UploadedCharacterDownloadsWithTheSameBytes()
+    [Theory]
+    [InlineData("", "/api/vhserver/player")]
+    [InlineData("/sync", "/sync/api/vhserver/player")]
+    public async Task UploadedCharacterDownloadsWithTheSameBytes(string basePath, string syncPath)
     {
-        var (_, url) = await Service.StartAsync();
-        var client = new SyncApiClient(url, null, 5000, Log, "");
+        var (_, url) = await Service.StartAsync("--SyncPath=" + syncPath);
+        var client = new SyncApiClient(url + basePath, null, 5000, Log, "");
 
         Assert.True(client.TryUpload("7656", "Ragnar", new byte[] { 1, 2, 3 }, new byte[] { 4, 5 }, 42));
         Assert.True(client.TryDownload("7656", "Ragnar", out var profile, out var inventory));
