@@ -1,4 +1,3 @@
-using vhsc;
 using Xunit;
 
 namespace vhsc.Tests;
